@@ -26,7 +26,6 @@ namespace IphoneConnection
         internal override void NotifyCheckIphoneDriverSuccessful(IphoneMobileConnection mobileConnector)
         {
             base.NotifyCheckIphoneDriverSuccessful(mobileConnector);
-            mobileConnector.State = new CheckAppleMobileDeviceServiceState();
         }
 
         internal override void NotifyCheckIphoneDriverFailed(IphoneMobileConnection mobileConnector)
