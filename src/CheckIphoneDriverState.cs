@@ -13,7 +13,7 @@ namespace IphoneConnection
     public class CheckIphoneDriverState : IphoneMobileConnectionState
     {
         /// <summary>
-        /// Holds the pending check so that a failure or update event can mark it failed.
+        /// Holds the pending check so that each outcome event can mark it.
         /// </summary>
         private Tools.AsyncTransaction.AsyncTransactionAtom mCheckIphoneDriverResult;
         private Tools.AsyncTransaction.AsyncTransactionAtom startAppleMobileServiceResult;
@@ -25,6 +25,8 @@ namespace IphoneConnection
 
         internal override void NotifyCheckIphoneDriverSuccessful(IphoneMobileConnection mobileConnector)
         {
+            // Closes the pending check before the base replaces the state.
+            mCheckIphoneDriverResult.Succeed();
             base.NotifyCheckIphoneDriverSuccessful(mobileConnector);
         }
 

@@ -453,10 +453,12 @@ namespace IphoneConnection
                             }
                             else
                             {
-                                // ServiceController.Start only requests the start and does not
-                                // wait for Running. Success is reported as soon as the request is
-                                // accepted, and the atom is not marked on this path.
+                                // ServiceController.Start only requests the start, so success is
+                                // reported once Running is seen. A service that is not Running
+                                // within ASYNC_TIMEOUT throws, which the second catch below
+                                // handles. The atom is not marked on this path.
                                 sc.Start();
+                                sc.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(ASYNC_TIMEOUT));
 
                                 NotifyStartAppleMobileServiceSuccessful();
                             }
@@ -533,8 +535,8 @@ namespace IphoneConnection
         /// </summary>
         internal void beginFindIphone()
         {
-            // The lock covers creating and committing the atom. Within the body, state access goes
-            // through the locking Notify* methods.
+            // The lock covers creating and committing the atom. Within the body, the phone is
+            // picked and polled under the same lock, which the wait between polls releases.
             lock (mLock)
             {
                 AsyncTransactionAtom atom = new AsyncTransactionAtom((t) =>
@@ -557,7 +559,7 @@ namespace IphoneConnection
                         t.Fail();
                         NotifyFindIphoneFailed();
                     }
-                    else
+                    else lock (mLock)
                     {
 
                         // With several devices listed, the first one is taken.
@@ -569,31 +571,31 @@ namespace IphoneConnection
                         }
                         else
                         {
-                            // Polls once a second for as long as any device stays listed, with no
-                            // limit on tries. If the phone is never trusted and stays plugged in,
-                            // this loop does not end.
+                            // Polls once a second for as long as the phone stays held and any
+                            // device stays listed, with no limit on tries. If the phone is never
+                            // trusted and stays plugged in, this loop waits for the user.
                             while (true)
                             {
-                                // mIphone can become null during the sleep, because
-                                // OnConnectFailed clears it. In that case the loop keeps polling
-                                // while devices are listed.
+                                // mIphone can become null during the wait, because
+                                // OnConnectFailed clears it. In that case the search fails, and
+                                // the flow goes round again to pick a listed phone.
                                 if (mIphone != null &&
                                                     DeviceManager.getInstance().checkIphoneIsPaired(mIphone))
                                 {
                                     t.Succeed();
                                     break;
                                 }
-                                else if (DeviceManager.getInstance().IphoneDeviceList != null && DeviceManager.getInstance().IphoneDeviceList.Count > 0)
+                                else if (mIphone != null && DeviceManager.getInstance().IphoneDeviceList != null && DeviceManager.getInstance().IphoneDeviceList.Count > 0)
                                 {
                                     //休息1秒再尝试
-                                    System.Threading.Thread.Sleep(1000);
+                                    System.Threading.Monitor.Wait(mLock, 1000);
                                     continue;
                                 }
                                 else
                                 {
-                                    // Reached when the list is null or empty. For example, a phone
-                                    // unplugged 3 seconds into the wait fails on the next
-                                    // one-second pass.
+                                    // Reached when the phone is no longer held or the list is
+                                    // null or empty. For example, a phone unplugged 3 seconds into
+                                    // the wait fails on the next one-second pass.
                                     t.Fail();
                                     break;
                                 }

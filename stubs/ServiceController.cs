@@ -56,6 +56,22 @@ namespace System.ServiceProcess
             Services[mName] = ServiceControllerStatus.Running;
         }
 
+        /// <summary>
+        /// Waits until the service has the status, or throws once the timeout has passed.
+        /// </summary>
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+            while (Status != desiredStatus)
+            {
+                if (DateTime.UtcNow >= end)
+                {
+                    throw new TimeoutException("Service " + mName + " did not reach " + desiredStatus + ".");
+                }
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+
         public void Dispose()
         {
         }
