@@ -11,10 +11,10 @@ namespace IphoneConnection
     {
         private Tools.AsyncTransaction.AsyncTransactionAtom startAppleMobileServiceResult;
         /// <summary>
-        /// Traced from 3: failures at 3, 2 and 1 each restart the service, and the failure at 0
-        /// doesn't, which gives four attempts in all.
+        /// Retries left, counted down from 3: failures at 3, 2 and 1 each restart the service, and
+        /// the failure at 0 doesn't, which gives four attempts in all.
         /// </summary>
-        int retryMax=3;
+        int retriesLeft=3;
         internal override void Enter(IphoneMobileConnection mobileConnector)
         {
             base.Enter(mobileConnector);
@@ -38,11 +38,11 @@ namespace IphoneConnection
             base.NotifyStartAppleMobileServiceFailed(mobileConnector);
             // The finished attempt is failed before the field is overwritten by the next attempt.
             startAppleMobileServiceResult.Fail();
-            if (retryMax>0)
+            if (retriesLeft>0)
             {
                 startAppleMobileServiceResult = mobileConnector.beginStartAppleMobileService();
             }
-            retryMax--;
+            retriesLeft--;
         }
 
         internal override void NotifyConnectSuccessful(IphoneMobileConnection mobileConnector, IphoneMobileCore.iPhone iphone)
