@@ -1,5 +1,5 @@
 /*
- * The jobs of the connection, each through IphoneMobileConnection as a caller uses it, with the
+ * What the connection does, each through IphoneMobileConnection as a caller uses it, with the
  * stand-ins playing the computer, the phone and the user.
  */
 using System;
